@@ -27,7 +27,7 @@ namespace Konfig_Calravel_WAPROMag
 
 				foreach (string subkeyName in subkeyNames)
 				{
-					RegistryKey productKey = uninstRootKey.OpenSubKey(subkeyName);
+					using (RegistryKey productKey = uninstRootKey.OpenSubKey(subkeyName))
 					if (productKey != null)
 					{
 						object DisplayName = productKey.GetValue("DisplayName");
