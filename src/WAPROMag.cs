@@ -33,10 +33,10 @@ namespace Konfig_Calravel_WAPROMag
 						object DisplayName = productKey.GetValue("DisplayName");
 						if (DisplayName is string && (string)DisplayName == "WAPRO Mag")
 						{
-							object DisplayIcon = productKey.GetValue("InstallLocation");
-							if (DisplayIcon is string)
+							object InstallLocation = productKey.GetValue("InstallLocation");
+							if (InstallLocation is string)
 							{
-								string str = (string)DisplayIcon;
+								string str = (string)InstallLocation;
 								if (str.Length > 0)
 								{
 									return str;
