@@ -10,9 +10,9 @@ namespace Konfig_Calravel_WAPROMag
 {
 	internal static class Mag_Registry
 	{
-		private static string ScanInstallLocation(string uinstRegPath)
+		private static string ScanInstallLocation(string uninstRegPath)
 		{
-			using (RegistryKey uninstRootKey = Registry.LocalMachine.OpenSubKey(uinstRegPath))
+			using (RegistryKey uninstRootKey = Registry.LocalMachine.OpenSubKey(uninstRegPath))
 			{
 				if (uninstRootKey == null)
 				{
