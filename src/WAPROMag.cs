@@ -101,8 +101,7 @@ namespace Konfig_Calravel_WAPROMag
 				XmlSerializer serializer = new XmlSerializer(typeof(XmlConfig));
 				using (XmlReader xmlReader = XmlReader.Create(reader, settings))
 				{
-					XmlConfig result = (XmlConfig)serializer.Deserialize(xmlReader);
-					return result;
+					return (XmlConfig)serializer.Deserialize(xmlReader);
 				}
 			}
 			catch (FileNotFoundException)
